@@ -201,6 +201,14 @@ namespace MessageConfig.Config
             }
         }
 
+        protected override string ElementName
+        {
+            get
+            {
+                return Mails.MailPropertyName;
+            }
+        }
+
         /// <summary>
         /// Only elements named "mail" are taken as collection items.
         /// </summary>
@@ -266,7 +274,7 @@ namespace MessageConfig.Config
         /// </summary>
         public void Remove( Mail mail)
         {
-            this.BaseRemove(mail);
+            this.BaseRemove(mail.address);
         }
     }
 
