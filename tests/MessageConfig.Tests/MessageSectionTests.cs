@@ -95,5 +95,25 @@ namespace MessageConfig.Tests
             Assert.NotNull(section.ReceiverElement.MailCollection);
             Assert.Empty(section.ReceiverElement.MailCollection);
         }
+
+        [Fact]
+        public void EditedSectionIsSaved()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, Config("<messageSection><senderElement server=\"smtp.example.com\" port=\"25\" email=\"s@example.com\" />"
+                + Mails("a@example.com", "b@example.com", "c@example.com") + "</messageSection>"));
+            Configuration configuration = Open(path);
+            MessageSection section = (MessageSection)configuration.GetSection("messageSection");
+
+            section.ReceiverElement.MailCollection.Add(new Mail { address = "d@example.com" });
+            section.ReceiverElement.MailCollection.Remove(new Mail { address = "a@example.com" });
+            section.SenderElement.port = 587;
+            configuration.Save();
+
+            MessageSection saved = (MessageSection)Open(path).GetSection("messageSection");
+            Assert.Equal(new[] { "b@example.com", "c@example.com", "d@example.com" },
+                saved.ReceiverElement.MailCollection.Cast<Mail>().Select(m => m.address));
+            Assert.Equal(587, saved.SenderElement.port);
+        }
     }
 }
