@@ -46,9 +46,7 @@ namespace MessageConfig.Config
         {
             get
             {
-                MessageSection section = ConfigurationManager.GetSection(MessageSectionSectionName) as MessageSection;
-
-                return section;
+                return ConfigurationManager.GetSection(MessageSectionSectionName) as MessageSection;
             }
         }
 
