@@ -187,7 +187,7 @@ namespace MessageConfig.Config
     /// collection type, elements added later in the configuration hierarchy come before inherited
     /// ones.
     /// </summary>
-    [ConfigurationCollection(typeof(Mail), CollectionType = ConfigurationElementCollectionType.BasicMapAlternate, AddItemName = "mail")] 
+    [ConfigurationCollection(typeof(Mail), CollectionType = ConfigurationElementCollectionType.BasicMapAlternate, AddItemName = Mails.MailPropertyName)] 
     public class Mails : ConfigurationElementCollection
     {
         internal const string MailPropertyName = "mail";
